@@ -35,7 +35,9 @@ namespace EvdeMex
         public static decimal app_ver = 0;
         
 
-        public static string url;
+        // Base address of the shop's web API; the phone stand-in points it at its server.
+        public static string url = "http://api.example/";
+        public static string connstring = "data source=172.23.4.250;initial catalog=FLPNDP;user id=sa;password=<password>;Connect Timeout=60";
         public App()
         {
             InitializeComponent();

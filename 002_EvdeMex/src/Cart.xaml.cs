@@ -7,7 +7,6 @@ using Xamarin.Essentials;
 using ZXing.Net.Mobile.Forms;
 using Newtonsoft.Json;
 using System.Data;
-using Rg.Plugins.Popup.Services;
 using System.Net.Http.Headers;
 using Acr.UserDialogs;
 
@@ -161,7 +160,7 @@ namespace EvdeMex
         }
 
         /// <summary>
-        /// Checkout is blocked when the discounted subtotal is below 500 or the case credits reach
+        /// Checkout is blocked when the discounted subtotal is below 500 or the case credits pass
         /// 26. Both values come from the last GetTotal run.
         /// </summary>
         private void cmd_Pay_Clicked(object sender, EventArgs e)
@@ -171,8 +170,7 @@ namespace EvdeMex
                 UserDialogs.Instance.Alert("訂單最低金額為$500!", "注意");
                 return;
             }
-            // The cap is inclusive: a total of exactly 26 already blocks checkout.
-            if (totalcc >= 26)
+            if (totalcc > 26)
             {
                 UserDialogs.Instance.Alert("閣下購買的訂單總箱積分已超過上限26CC，需要跟客戶服務部提出申請才可以繼續購買。如有任何疑問，請致電 (852) 0000 0000 顧客服務熱線。", "注意");
                 return;

@@ -7,7 +7,6 @@ using System.Data.SqlClient;
 using System.Text;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Rg.Plugins.Popup.Services;
 using Acr.UserDialogs;
 using Newtonsoft.Json;
 using Xamarin.Essentials;
@@ -259,7 +258,7 @@ namespace EvdeMex
         {
             HttpClient client = new HttpClient();
 
-            var address = await client.GetStringAsync("http://webapi.shop.example/api/Shipaddress?dist_id=" + App.fbo.FBO_id);
+            var address = await client.GetStringAsync(App.url + "api/Shipaddress?dist_id=" + App.fbo.FBO_id);
 
             List<ShippingAddressModel> addresses = JsonConvert.DeserializeObject<List<ShippingAddressModel>>(address);
 
@@ -350,7 +349,7 @@ namespace EvdeMex
         private async Task<bool> CheckAppStatus()
         {
             HttpClient client = new HttpClient();
-            var response = await client.GetStringAsync("http://webapi.shop.example/api/appstatus");
+            var response = await client.GetStringAsync(App.url + "api/appstatus");
             AppStatusModel status = JsonConvert.DeserializeObject<AppStatusModel>(response);
 
             if (status.app_status != "N")
@@ -381,6 +380,7 @@ namespace EvdeMex
                 return false;
             }
 
+            await SubmitOrder();
             App.HomePage.Detail = new NavigationPage((Page)Activator.CreateInstance(typeof(Payment)));
             return true;
         }
@@ -449,7 +449,7 @@ namespace EvdeMex
             var content = new StringContent(JsonConvert.SerializeObject(orders), Encoding.UTF8, "application/json");
             HttpClient client = new HttpClient();
             
-            var ord = await client.PostAsync("http://webapi.shop.example/api/Order", content);
+            var ord = await client.PostAsync(App.url + "api/Order", content);
 
             if (ord.IsSuccessStatusCode)
             {

@@ -25,13 +25,10 @@ namespace EvdeMex
 			// for the app's lifetime, including after this page is replaced.
 			Device.StartTimer(TimeSpan.FromSeconds(3.0), () =>
 			{
-				// Only positions 0 and 1 are ever scrolled to, so banners past the second are
-				// never auto-shown; with fewer than two banners the scroll targets an index that
-				// does not exist.
 				TheCarousel.ScrollTo(curt, -1, ScrollToPosition.MakeVisible, true);
 				
-				// Wraps the index after position 1: the sequence is 0, 1, 0, 1, and so on.
-				if (curt == 1)
+				// Wraps the index after the last banner: with three banners 0, 1, 2, 0, and so on.
+				if (curt >= fboBanners.Count - 1)
 					curt = 0;
 				else
 					curt = curt + 1;

@@ -113,7 +113,7 @@ namespace EvdeMex
             var client = new HttpClient();
 
             //Get the data from the URL
-            var results = await client.GetStringAsync(@"http://api.example/api/product?ncp=" + ncp);
+            var results = await client.GetStringAsync(App.url + @"api/product?ncp=" + ncp);
 
 
             //Deserialize the results from JSON to C#
@@ -125,7 +125,7 @@ namespace EvdeMex
                 App.products.Add(i);
             }
 
-            var results1 = await client.GetStringAsync(@"http://api.example/api/banner");
+            var results1 = await client.GetStringAsync(App.url + @"api/banner");
             var banners = JsonConvert.DeserializeObject<List<BannerModel>>(results1);
             foreach (var i in banners)
             {
@@ -146,7 +146,7 @@ namespace EvdeMex
             var client = new HttpClient();
 
             //Get the data from the URL
-            var results = await client.GetStringAsync(@"http://api.example/api/fbo/" + fboid.Text);
+            var results = await client.GetStringAsync(App.url + @"api/fbo/" + fboid.Text);
 
             try
             {
@@ -204,7 +204,7 @@ namespace EvdeMex
         {
             var client = new HttpClient();
 
-            var results = await client.GetStringAsync(@"http://api.example/api/appstatus");
+            var results = await client.GetStringAsync(App.url + @"api/appstatus");
             var tmp_appstatus = JsonConvert.DeserializeObject<AppStatusModel>(results);
 
             if (tmp_appstatus.app_status != "N")

@@ -59,7 +59,7 @@ namespace EvdeMex
         //Read from live database
         private void connectDB(string ncp)
         {
-            using (SqlConnection connection = new SqlConnection(@"data source=172.23.4.250;initial catalog=FLPNDP;user id=sa;password=<password>;Connect Timeout=60"))
+            using (SqlConnection connection = new SqlConnection(App.connstring))
             {
                 connection.Open();
 

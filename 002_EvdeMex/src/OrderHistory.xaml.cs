@@ -42,7 +42,7 @@ namespace EvdeMex
 
             // The member number is escaped so characters like & or spaces cannot break the query;
             // a null member number sends an empty fbo_id.
-            var content = await httpClient.GetStringAsync($"https://webapi.shop.example/api/orderhistory?fbo_id={Uri.EscapeDataString(App.fbo.FBO_id ?? string.Empty)}");
+            var content = await httpClient.GetStringAsync(App.url + $"api/orderhistory?fbo_id={Uri.EscapeDataString(App.fbo.FBO_id ?? string.Empty)}");
 
             // A JSON null body yields null here, and the loop below would then throw.
             var orderhistoryItems = JsonConvert.DeserializeObject<List<OrderHistoryModel>>(content);

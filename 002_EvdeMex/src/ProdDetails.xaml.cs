@@ -1,4 +1,3 @@
-using Rg.Plugins.Popup.Services;
 using System;
 using System.Linq;
 using System.Net.Http;
@@ -9,8 +8,6 @@ using Acr.UserDialogs;
 using System.Collections.ObjectModel;
 using Newtonsoft.Json;
 using System.Threading.Tasks;
-using Rg.Plugins.Popup.Pages;
-using Rg.Plugins.Popup.Extensions;
 namespace EvdeMex
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
@@ -161,7 +158,7 @@ namespace EvdeMex
 
         private void cmdBack_Clicked(object sender, EventArgs e)
         {
-            if (App.lastpage == 7)
+            if (App.lastpage == 1)
             {
                 App.lastpage = 1;
                 App.HomePage.Detail = new NavigationPage((Page)Activator.CreateInstance(typeof(Cart)));
@@ -212,7 +209,7 @@ namespace EvdeMex
         async Task getProddetails_WS()
         {
             HttpClient client = new HttpClient();
-            var content = await client.GetStringAsync("http://webapi.example/api/proddetails/" + prod.prod_id.ToString());
+            var content = await client.GetStringAsync(App.url + "api/proddetails/" + prod.prod_id.ToString());
             string c = JsonConvert.DeserializeObject<string>(content);
             HtmlWebViewSource source = new HtmlWebViewSource();
             source.Html = c;

@@ -27,9 +27,9 @@ namespace EvdeMex
                 var products = from w in App.products
                                where w.ProductCategory.Equals(catid)
                                select w;
-                // Category 4 swaps the header image; every other category keeps the one set in the
-                // XAML.
-                if (catid == 4)
+                // Category 3 (bee products) swaps the header image; every other category keeps the
+                // one set in the XAML.
+                if (catid == 3)
                 {
                     imgCategory.Source = "http://assets.shop.example/App/Cat/category_2021_Bee.png";
                 }
