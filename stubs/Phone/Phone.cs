@@ -37,7 +37,9 @@ namespace Phone
                 Application.Current.DescendantAdded += phone.Attached;
             });
             EvdeMex.App.url = serverUrl;
-            EvdeMex.App.connstring = Regex.Replace(EvdeMex.App.connstring, "data source=[^;]*", "data source=127.0.0.1");
+            // No database server runs on this machine: fail in seconds, not in a minute.
+            EvdeMex.App.connstring = Regex.Replace(Regex.Replace(EvdeMex.App.connstring,
+                "data source=[^;]*", "data source=127.0.0.1"), "Connect Timeout=[0-9]*", "Connect Timeout=3");
             return phone;
         }
 
