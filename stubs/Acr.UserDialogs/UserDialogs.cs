@@ -27,32 +27,18 @@ namespace Acr.UserDialogs
     public class ToastConfig
     {
         public string Message { get; }
-        public TimeSpan Duration { get; private set; }
-        public Color? BackgroundColor { get; private set; }
-        public Color? MessageTextColor { get; private set; }
 
         public ToastConfig(string message)
         {
             Message = message;
         }
 
-        public ToastConfig SetDuration(int millis)
-        {
-            Duration = TimeSpan.FromMilliseconds(millis);
-            return this;
-        }
+        // A printed toast has no duration or colours; these are kept for the callers only.
+        public ToastConfig SetDuration(int millis) => this;
 
-        public ToastConfig SetBackgroundColor(Color color)
-        {
-            BackgroundColor = color;
-            return this;
-        }
+        public ToastConfig SetBackgroundColor(Color color) => this;
 
-        public ToastConfig SetMessageTextColor(Color color)
-        {
-            MessageTextColor = color;
-            return this;
-        }
+        public ToastConfig SetMessageTextColor(Color color) => this;
     }
 
     class ConsoleDialogs : IUserDialogs

@@ -187,13 +187,13 @@ namespace Phone
             : source is FileImageSource file ? file.File
             : null;
 
-        void Show()
+        static void Show()
         {
             Page page = Screen();
             Console.WriteLine("== " + page.GetType().Name + " ==");
-            View title = NavigationPage.GetTitleView(page);
-            if (title != null && Flat(title).Length > 0)
-                Console.WriteLine("title: " + Flat(title));
+            string title = NavigationPage.GetTitleView(page) is View view ? Flat(view) : "";
+            if (title.Length > 0)
+                Console.WriteLine("title: " + title);
             if (page is ContentPage content && content.Content != null)
                 Print(content.Content);
         }
