@@ -26,6 +26,7 @@ namespace EvdeMex.Tests
             Assert.Equal(1850m, order.grand_total);
             Assert.Equal(2m, order.total_cc);
             JsonElement line = Assert.Single(order.lines);
+            Assert.Equal(200m, line.GetProperty("total_discount").GetDecimal());
             Assert.Equal(475, line.GetProperty("prod_id").GetInt32());
             Assert.Equal("WSP", line.GetProperty("price_level").GetString());
             Assert.Equal("黃先生", line.GetProperty("ship_attn").GetString());

@@ -25,7 +25,8 @@ namespace EvdeMex.Tests
 
         protected PhoneTest()
         {
-            File.Copy("shop.json", data, true);
+            // Written, not copied: a copy locks the file, which a request from the last test may still be reading.
+            File.WriteAllText(data, File.ReadAllText("shop.json"));
             if (server == null)
             {
                 Console.SetOut(new LogWriter());

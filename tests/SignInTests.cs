@@ -26,6 +26,17 @@ namespace EvdeMex.Tests
         }
 
         [Fact]
+        public void SigningInAgainLoadsEachProductAndBannerOnce()
+        {
+            SignIn("1002", "2222");
+            Do("menu 登出", "tap 登出");
+            SignIn("1002", "2222");
+
+            Assert.Equal(12, App.products.Count);
+            Assert.Equal(3, App.banners.Count);
+        }
+
+        [Fact]
         public void MaintenanceShowsTheServersMessage()
         {
             EditData("\"app_status\": \"N\"", "\"app_status\": \"Y\"");

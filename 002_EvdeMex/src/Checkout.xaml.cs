@@ -407,7 +407,7 @@ namespace EvdeMex
                 temp.dist_price = item.dist_price;
                 temp.discounted_subtotal = (item.unit_price * item.qty) - (temp.sale_price * item.qty) * Convert.ToDecimal(App.fbo.discount);
                 orders.Add(temp);
-                diffprice += (item.qty * item.unit_price) - item.discounted_subtotal;
+                diffprice += (item.qty * item.unit_price) - temp.discounted_subtotal;
                 total_sale += item.sale_price * item.qty;
                 total_dist += item.dist_price * item.qty;
                 total_cc += item.case_credit * item.qty;

@@ -120,6 +120,8 @@ namespace EvdeMex
             var products = JsonConvert.DeserializeObject<List<ProductModel>>(results);
 
             //Add the results to our ObservableCollection
+            App.products.Clear();
+            App.banners.Clear();
             foreach (var i in products)
             {
                 App.products.Add(i);
