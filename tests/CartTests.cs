@@ -46,6 +46,22 @@ namespace EvdeMex.Tests
         }
 
         [Fact]
+        public void PlusMinusAndDeleteTakeProductNumbersAbove32767()
+        {
+            EditData("999", "40000");
+            global::Phone.Phone.Start(Server);
+            SignIn();
+            AddToCart(40000, 1);
+
+            Do("tap cmdShoppingCart", "tap cmdAdd 40000");
+            Assert.Equal(2, Assert.Single(App.orderdetail).qty);
+            Do("tap cmdSubtract 40000");
+            Assert.Equal(1, Assert.Single(App.orderdetail).qty);
+            Do("tap cmdDelete 40000");
+            Assert.Empty(App.orderdetail);
+        }
+
+        [Fact]
         public void PlusIsRefusedPastThePurchaseLimit()
         {
             AddToCart(27, 2);

@@ -70,10 +70,24 @@ namespace EvdeMex.Tests
             Do("tap chkStoredAddr", "pick lstView 1", "tap 付款");
             Until("[注意] 價目表已更新，請重新登錄!");
 
+            Assert.Contains("== MainPage ==", Show());
             Assert.Null(App.fbo);
             Assert.Empty(App.products);
             Assert.Empty(App.orderdetail);
             Assert.Equal(orders, ShopServer.Shop.Orders.Count);
+        }
+
+        [Fact]
+        public void PayingWhileTheServerIsDownAsksToTryLater()
+        {
+            Do("tap chkStoredAddr", "pick lstView 1");
+            App.url = "http://127.0.0.1:9/";
+            Do("tap 付款");
+            Until("[注意] 請稍後再試!");
+
+            Do("tap chkPickup", "pick lstPickup 1", "tap 付款");
+            Until("[注意] 請稍後再試!");
+            Assert.Contains("== Checkout ==", Show());
         }
 
         [Fact]

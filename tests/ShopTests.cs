@@ -1,4 +1,6 @@
 using System.Linq;
+using System.Threading;
+using Xamarin.Forms;
 using Xunit;
 
 namespace EvdeMex.Tests
@@ -29,6 +31,14 @@ namespace EvdeMex.Tests
             Until("; at 1", 8);
             Until("; at 2", 5);
             Until("; at 0", 5);
+
+            // Once Home is left, its carousel is moved no more.
+            var carousel = ((NavigationPage)App.HomePage.Detail).CurrentPage.FindByName<CarouselView>("TheCarousel");
+            Do("tap cmdCategory");
+            int scrolls = 0;
+            carousel.ScrollToRequested += (s, e) => scrolls++;
+            Thread.Sleep(3500);
+            Assert.Equal(0, scrolls);
         }
 
         [Fact]

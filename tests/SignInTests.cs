@@ -74,6 +74,18 @@ namespace EvdeMex.Tests
             Do("type fboid 1003", "type txtpassword 3333", "tap 登入");
 
             Until("請稍後再試!");
+
+            // The member request fails, then the product request.
+            App.url = Server;
+            EditData("\"members\"", "\"nobody\"");
+            Do("tap 登入");
+            Until("請稍後再試!");
+
+            EditData("\"nobody\"", "\"members\"");
+            EditData("\"products\"", "\"nothing\"");
+            Do("tap 登入");
+            Until("請稍後再試!");
+            Assert.Contains("== MainPage ==", Show());
         }
 
         [Fact]

@@ -31,9 +31,7 @@ namespace EvdeMex
         private void cmdAdd_Clicked(object sender, EventArgs e)
         {
             var btn = (ImageButton)sender;
-            // The id goes through Convert.ToInt16, so an id above 32767 throws an
-            // OverflowException instead of reaching the lookup.
-            int prod_id = Convert.ToInt16(btn.CommandParameter.ToString());
+            int prod_id = Convert.ToInt32(btn.CommandParameter.ToString());
 
             // Both lookups assume the product is in the cart and in App.products; if it is
             // missing, IndexOf returns -1 and the indexing below throws.
@@ -136,7 +134,7 @@ namespace EvdeMex
         private void cmdSubtract_Clicked(object sender, EventArgs e)
         {
             var btn = (ImageButton)sender;
-            int prod_id = Convert.ToInt16(btn.CommandParameter.ToString());
+            int prod_id = Convert.ToInt32(btn.CommandParameter.ToString());
             int i = App.orderdetail.IndexOf(App.orderdetail.Where(X => X.prod_id == prod_id).FirstOrDefault());
             // Reaching zero removes the line, so the quantity never stays at zero in the cart.
             App.orderdetail[i].qty -= 1;
@@ -204,7 +202,7 @@ namespace EvdeMex
         private void cmdDelete_Clicked(object sender, EventArgs e)
         {
             var btn = (ImageButton)sender;
-            int prod_id = Convert.ToInt16(btn.CommandParameter.ToString());
+            int prod_id = Convert.ToInt32(btn.CommandParameter.ToString());
             int i = App.orderdetail.IndexOf(App.orderdetail.Where(X => X.prod_id == prod_id).FirstOrDefault());
 
             App.orderdetail.RemoveAt(i);

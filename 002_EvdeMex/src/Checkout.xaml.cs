@@ -132,7 +132,6 @@ namespace EvdeMex
                     int SecondsElapsed = 0;
                     int MaxSeconds = 10;
                     bool? appstatus = null;
-                    appstatus = await CheckAppStatus();
                     UserDialogs.Instance.ShowLoading("Please Wait");
 
                     Device.StartTimer(TimeSpan.FromSeconds(1), () =>
@@ -153,6 +152,7 @@ namespace EvdeMex
  
                         return false;  
                     });
+                    try { appstatus = await CheckAppStatus(); } catch (Exception) { appstatus = false; UserDialogs.Instance.Alert("請稍後再試!", "注意", null); }
                 }
             }
             else if (chkStoredAddr.IsChecked == true)
@@ -172,7 +172,7 @@ namespace EvdeMex
 
                     using (UserDialogs.Instance.Loading("請稍候"))
                     {
-                        await CheckAppStatus();
+                        try { await CheckAppStatus(); } catch (Exception) { UserDialogs.Instance.Alert("請稍後再試!", "注意", null); }
                     }
                 }
             }
@@ -193,7 +193,7 @@ namespace EvdeMex
 
                     using (UserDialogs.Instance.Loading("請稍候"))
                     {
-                        await CheckAppStatus();
+                        try { await CheckAppStatus(); } catch (Exception) { UserDialogs.Instance.Alert("請稍後再試!", "注意", null); }
                     }
                 }
             }
@@ -359,6 +359,7 @@ namespace EvdeMex
                 App.fbo = null;
                 App.orderdetail.Clear();
                 App.ship_addr = null;
+                App.HomePage.Detail = new NavigationPage((Page)Activator.CreateInstance(typeof(MainPage)));
                 return false;
             }
             else if (status.min_app_ver > App.app_ver)
@@ -368,6 +369,7 @@ namespace EvdeMex
                 App.fbo = null;
                 App.orderdetail.Clear();
                 App.ship_addr = null;
+                App.HomePage.Detail = new NavigationPage((Page)Activator.CreateInstance(typeof(MainPage)));
                 return false;
             }
             else if (status.pricelist_ver > App.pricelist_ver)
@@ -377,10 +379,12 @@ namespace EvdeMex
                 App.fbo = null;
                 App.orderdetail.Clear();
                 App.ship_addr = null;
+                App.HomePage.Detail = new NavigationPage((Page)Activator.CreateInstance(typeof(MainPage)));
                 return false;
             }
 
-            await SubmitOrder();
+            if (await SubmitOrder() == "0")
+                return false;
             App.HomePage.Detail = new NavigationPage((Page)Activator.CreateInstance(typeof(Payment)));
             return true;
         }

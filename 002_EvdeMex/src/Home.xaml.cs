@@ -21,10 +21,12 @@ namespace EvdeMex
 			TheCarousel.ItemsSource = fboBanners;
 
 			int curt = 0;
-			// Timer callback runs every 3 s on the UI thread; returning true keeps it repeating
-			// for the app's lifetime, including after this page is replaced.
+			// Timer callback runs every 3 s on the UI thread; it repeats while this page is the
+			// flyout's detail page and stops once the page is replaced.
 			Device.StartTimer(TimeSpan.FromSeconds(3.0), () =>
 			{
+				if (Parent != App.HomePage.Detail)
+					return false;
 				TheCarousel.ScrollTo(curt, -1, ScrollToPosition.MakeVisible, true);
 				
 				// Wraps the index after the last banner: with three banners 0, 1, 2, 0, and so on.
@@ -195,14 +197,15 @@ namespace EvdeMex
 			TheCarousel.IsVisible = false;
 
 			// Count is taken first because RemoveAt(0) shrinks the collection on each pass;
-			// removing index 0 count times empties it. RowDefinitions are not cleared, so rows
-			// keep building up across searches.
+			// removing index 0 count times empties it. RowDefinitions are cleared too, so rows
+			// do not build up across searches.
 			var count = gridProduct.Children.Count;
 
 			for (int i = 0; i < count; i++)
 			{
 				gridProduct.Children.RemoveAt(0);
 			}
+			gridProduct.RowDefinitions.Clear();
 
 			try
 			{
@@ -286,6 +289,7 @@ namespace EvdeMex
 			{
 				gridProduct.Children.RemoveAt(0);
 			}
+			gridProduct.RowDefinitions.Clear();
 
 			try
 			{

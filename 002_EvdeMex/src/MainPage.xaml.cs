@@ -93,11 +93,11 @@ namespace EvdeMex
                         {
                             if (ncp == "Y")
                             {
-                                App.products.Add(new ProductModel { Name = r["CDESCN"].ToString(), ListPrice = Convert.ToDecimal(r["SALE_PRICE"]), memberPrice = Convert.ToDecimal(r["ND_PRICE"]), CC = Convert.ToDecimal(r["CASE_CC"]), Image = "http://shop.example/app/FP/" + r["image"].ToString(), prod_id = Convert.ToInt16(r["prod_id"]), ProductCategory = Convert.ToInt16(r["ProductCategory"]), home = Convert.ToInt16(r["home"]) });
+                                App.products.Add(new ProductModel { Name = r["CDESCN"].ToString(), ListPrice = Convert.ToDecimal(r["SALE_PRICE"]), memberPrice = Convert.ToDecimal(r["ND_PRICE"]), CC = Convert.ToDecimal(r["CASE_CC"]), Image = "http://shop.example/app/FP/" + r["image"].ToString(), prod_id = Convert.ToInt32(r["prod_id"]), ProductCategory = Convert.ToInt16(r["ProductCategory"]), home = Convert.ToInt16(r["home"]) });
                             }
                             else
                             {
-                                App.products.Add(new ProductModel { Name = r["CDESCN"].ToString(), ListPrice = Convert.ToDecimal(r["SALE_PRICE"]), memberPrice = Convert.ToDecimal(r["DIST_PRICE"]), CC = Convert.ToDecimal(r["CASE_CC"]), Image = "http://shop.example/app/FP/" + r["image"].ToString(), prod_id = Convert.ToInt16(r["prod_id"]), ProductCategory = Convert.ToInt16(r["ProductCategory"]), home = Convert.ToInt16(r["home"]) });
+                                App.products.Add(new ProductModel { Name = r["CDESCN"].ToString(), ListPrice = Convert.ToDecimal(r["SALE_PRICE"]), memberPrice = Convert.ToDecimal(r["DIST_PRICE"]), CC = Convert.ToDecimal(r["CASE_CC"]), Image = "http://shop.example/app/FP/" + r["image"].ToString(), prod_id = Convert.ToInt32(r["prod_id"]), ProductCategory = Convert.ToInt16(r["ProductCategory"]), home = Convert.ToInt16(r["home"]) });
                             }
                         }
                     }
@@ -192,10 +192,10 @@ namespace EvdeMex
                         return;
                     }
 
-                    fillupproductlist_WS(tmp_fbo.NCP);
+                    await fillupproductlist_WS(tmp_fbo.NCP);
                 }
             }
-            catch (Exception ex)
+            catch (Exception ex) when (!(ex is HttpRequestException))
             {
                 lblerror.Text = "FBO 號碼不正確或尚未註冊,請重試 ";
             }
@@ -223,7 +223,7 @@ namespace EvdeMex
 
             App.pricelist_ver = tmp_appstatus.pricelist_ver;
 
-            Sign_in_WS();
+            await Sign_in_WS();
 
             return true;
         }

@@ -71,11 +71,11 @@ namespace EvdeMex
                         {
                             if (ncp == "Y")
                             {
-                                App.products.Add(new ProductModel { Name = reader["CDESCN"].ToString(), ListPrice = Convert.ToDecimal(reader["SALE_PRICE"]), memberPrice = Convert.ToDecimal(reader["ND_PRICE"]), CC = Convert.ToDecimal(reader["CASE_CC"]), Image = "http://shopapp.example/app/" + reader["image"].ToString() , prod_id = Convert.ToInt16(reader["prod_id"]) });
+                                App.products.Add(new ProductModel { Name = reader["CDESCN"].ToString(), ListPrice = Convert.ToDecimal(reader["SALE_PRICE"]), memberPrice = Convert.ToDecimal(reader["ND_PRICE"]), CC = Convert.ToDecimal(reader["CASE_CC"]), Image = "http://shopapp.example/app/" + reader["image"].ToString() , prod_id = Convert.ToInt32(reader["prod_id"]) });
                             }
                             else
                             {
-                                App.products.Add(new ProductModel { Name = reader["CDESCN"].ToString(), ListPrice = Convert.ToDecimal(reader["SALE_PRICE"]), memberPrice = Convert.ToDecimal(reader["DIST_PRICE"]), CC = Convert.ToDecimal(reader["CASE_CC"]), Image = "http://shopapp.example/app/" + reader["image"].ToString(), prod_id = Convert.ToInt16(reader["prod_id"]) });
+                                App.products.Add(new ProductModel { Name = reader["CDESCN"].ToString(), ListPrice = Convert.ToDecimal(reader["SALE_PRICE"]), memberPrice = Convert.ToDecimal(reader["DIST_PRICE"]), CC = Convert.ToDecimal(reader["CASE_CC"]), Image = "http://shopapp.example/app/" + reader["image"].ToString(), prod_id = Convert.ToInt32(reader["prod_id"]) });
                             }
 
 
