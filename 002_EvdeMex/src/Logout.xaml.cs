@@ -26,6 +26,7 @@ namespace EvdeMex
         private void cmdLogout_Clicked(object sender, EventArgs e)
         {
             App.products.Clear();
+            App.banners.Clear();
             App.fbo = null;
             App.orderdetail.Clear();
             App.ship_addr = null;
