@@ -1,10 +1,11 @@
 using System;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace EvdeMex
 {
-	[global::Xamarin.Forms.Xaml.XamlCompilation(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-	public partial class FlyoutPage1 : global::Xamarin.Forms.FlyoutPage
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class FlyoutPage1 : FlyoutPage
 	{
 		public FlyoutPage1 ()
 		{
@@ -12,7 +13,7 @@ namespace EvdeMex
 			FlyoutPage.ListView.ItemSelected += ListView_ItemSelected;
 		}
 
-		void ListView_ItemSelected(object sender, Xamarin.Forms.SelectedItemChangedEventArgs e)
+		void ListView_ItemSelected(object sender, SelectedItemChangedEventArgs e)
 		{
 
 			var item = e.SelectedItem as FlyoutPage1FlyoutMenuItem;
@@ -23,7 +24,7 @@ namespace EvdeMex
 			var page = (Page)Activator.CreateInstance(item.TargetType);
 			page.Title = item.Title;
 
-			Detail = new Xamarin.Forms.NavigationPage(page);
+			Detail = new NavigationPage(page);
 			IsPresented = false;
 
 			// Cleared so that tapping the same entry again still raises ItemSelected.

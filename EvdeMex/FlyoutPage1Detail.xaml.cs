@@ -1,7 +1,10 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
 namespace EvdeMex
 {
-	[global::Xamarin.Forms.Xaml.XamlCompilation(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-	public partial class FlyoutPage1Detail : global::Xamarin.Forms.ContentPage
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class FlyoutPage1Detail : ContentPage
 	{
 
 		/// <summary>
