@@ -51,10 +51,10 @@ namespace EvdeMex
             App.orderdetail[i].qty += 1;
             App.orderdetail[i].cc_subtotal = App.orderdetail[i].case_credit * App.orderdetail[i].qty;
             App.orderdetail[i].dist_price_subtotal = App.orderdetail[i].dist_price * App.orderdetail[i].qty;
-            App.orderdetail[i].sale_price_subtotal = (decimal)App.orderdetail[i].sale_price * (decimal)App.orderdetail[i].qty;
+            App.orderdetail[i].sale_price_subtotal = App.orderdetail[i].sale_price * App.orderdetail[i].qty;
             // discounted_subtotal applies App.fbo.discount as a fraction of the retail price: for
             // sale_price 100, discount 0.2 and qty 3 it is 100 * 0.8 * 3 = 240.
-            App.orderdetail[i].discounted_subtotal = (decimal)App.orderdetail[i].sale_price * (1 - Convert.ToDecimal(App.fbo.discount)) * (decimal)App.orderdetail[i].qty;
+            App.orderdetail[i].discounted_subtotal = App.orderdetail[i].sale_price * (1 - Convert.ToDecimal(App.fbo.discount)) * App.orderdetail[i].qty;
             GetTotal();
             // Resetting ItemsSource before reassigning the same collection makes the ListView
             // rebind, so rows show the subtotals just changed on the items.
@@ -79,8 +79,8 @@ namespace EvdeMex
             {
                 subtotal1 = subtotal1 + App.orderdetail[i].dist_price_subtotal;
 
-                totalcc = totalcc + Convert.ToDecimal(App.orderdetail[i].cc_subtotal);
-                subtotalretail = subtotalretail + Convert.ToDecimal(App.orderdetail[i].sale_price_subtotal);
+                totalcc = totalcc + App.orderdetail[i].cc_subtotal;
+                subtotalretail = subtotalretail + App.orderdetail[i].sale_price_subtotal;
 
             }
             // The discount is taken from the retail (sale price) total but subtracted from the
