@@ -59,37 +59,32 @@ namespace EvdeMex
         {
             // 10 marks this page as the one the next page came from.
             App.lastpage = 10;
-            NavigationPage page = new NavigationPage(new Category());
-            App.HomePage.Detail = page;
+            App.HomePage.Detail = new NavigationPage(new Category());
         }
 
 
         private void cmdCart_Clicked(object sender, EventArgs e)
         {
             App.lastpage = 10;
-            NavigationPage page = new NavigationPage(new Cart());
-            App.HomePage.Detail = page;
+            App.HomePage.Detail = new NavigationPage(new Cart());
         }
         private void cmdHome_Clicked(object sender, EventArgs e)
         {
             App.lastpage = 10;
-            NavigationPage page = new NavigationPage(new Home());
-            App.HomePage.Detail = page;
+            App.HomePage.Detail = new NavigationPage(new Home());
         }
 
 
         private void cmdBack_Clicked(object sender, EventArgs e)
         {
-            NavigationPage page = new NavigationPage(new Home());
-            App.HomePage.Detail = page;
+            App.HomePage.Detail = new NavigationPage(new Home());
         }
 
         protected override bool OnBackButtonPressed()
         {
 
 
-            NavigationPage page = new NavigationPage(new Home());
-            App.HomePage.Detail = page;
+            App.HomePage.Detail = new NavigationPage(new Home());
             // Returning true stops the default pop, so the hardware back key swaps to Home like
             // the back button.
             return true;
