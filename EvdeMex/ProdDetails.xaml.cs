@@ -30,7 +30,7 @@ namespace EvdeMex
             prod_image.Source = prod.Image.ToString();
             imageurl = prod.Image.ToString();
             lblprod_id.Text = "產品編號: " + prod.prod_id.ToString();
-            lblprod_name.Text = prod.Name.ToString(); ;
+            lblprod_name.Text = prod.Name.ToString();
             prod_listprice.Text = string.Format("零售價格:HK${0:N}", prod.ListPrice);
             prod_memberprice.Text = string.Format("你的價格:HK${0:N}", prod.memberPrice);
             prod_cc.Text = string.Format("箱積分:{0:0.000}", prod.CC);
@@ -98,7 +98,7 @@ namespace EvdeMex
                         p.Image = imageurl;
                         p.case_credit = prod.CC;
                         p.cc_subtotal = prod.CC * p.qty;
-                        p.dist_price_subtotal = prod.memberPrice * p.qty; ;
+                        p.dist_price_subtotal = prod.memberPrice * p.qty;
                         p.dist_price = prod.memberPrice;
                         p.case_credit = prod.CC;
                         p.sale_price_subtotal = prod.ListPrice * p.qty;
