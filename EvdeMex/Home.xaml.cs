@@ -46,16 +46,16 @@ namespace EvdeMex
 				fbolevel.Text = App.fbo.LevelString;
 
 				int Row = 0, Column = 0;
-				var row = App.products.Where(w => w.home.Equals(1));
+				var products = App.products.Where(w => w.home.Equals(1));
 				// Two products per row, rounded up: 5 featured items give Ceiling(5/2) = 3 rows.
 				// Convert.ToInt16 limits the count to 32767 rows.
-				int rowCount = Convert.ToInt16(Math.Ceiling(Convert.ToDecimal(row.Count()) / 2));
+				int rowCount = Convert.ToInt16(Math.Ceiling(Convert.ToDecimal(products.Count()) / 2));
 				for (int i = 0; i < rowCount; i++)
 				{
 					gridProduct.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
 				}
 				// Items are placed left then right, so item k lands at column k % 2, row k / 2.
-				foreach (var item in row)
+				foreach (var item in products)
 				{
 					StackLayout stackIn = new StackLayout();
 					stackIn.Orientation = StackOrientation.Vertical;
@@ -210,23 +210,23 @@ namespace EvdeMex
 			try
 			{
 				int Row = 0, Column = 0;
-				IEnumerable<ProductModel> row;
+				IEnumerable<ProductModel> products;
 
 				// Input that parses as an integer matches by exact product id only, so a numeric
 				// product name cannot be found. Other text matches by a case-sensitive substring
 				// of Name. An empty Text matches every product, while a null Text makes Contains
 				// throw, and the catch below swallows that.
 				if(int.TryParse(txt_search.Text, out int n) == true)
-					row = App.products.Where(w => w.prod_id.Equals(Convert.ToInt32(txt_search.Text)));
+					products = App.products.Where(w => w.prod_id.Equals(Convert.ToInt32(txt_search.Text)));
 				else
-					row = App.products.Where(w => w.Name.Contains(txt_search.Text));
+					products = App.products.Where(w => w.Name.Contains(txt_search.Text));
 
-				int rowCount = Convert.ToInt16(Math.Ceiling(Convert.ToDecimal(row.Count()) / 2));
+				int rowCount = Convert.ToInt16(Math.Ceiling(Convert.ToDecimal(products.Count()) / 2));
 				for (int i = 0; i < rowCount; i++)
 				{
 					gridProduct.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
 				}
-				foreach (var item in row)
+				foreach (var item in products)
 				{
 					StackLayout stackIn = new StackLayout();
 					stackIn.Orientation = StackOrientation.Vertical;
@@ -294,13 +294,13 @@ namespace EvdeMex
 			try
 			{
 				int Row = 0, Column = 0;
-				var row = App.products.Where(w => w.home.Equals(1));
-				int rowCount = Convert.ToInt16(Math.Ceiling(Convert.ToDecimal(row.Count()) / 2));
+				var products = App.products.Where(w => w.home.Equals(1));
+				int rowCount = Convert.ToInt16(Math.Ceiling(Convert.ToDecimal(products.Count()) / 2));
 				for (int i = 0; i < rowCount; i++)
 				{
 					gridProduct.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
 				}
-				foreach (var item in row)
+				foreach (var item in products)
 				{
 					StackLayout stackIn = new StackLayout();
 					stackIn.Orientation = StackOrientation.Vertical;
