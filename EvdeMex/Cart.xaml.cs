@@ -70,14 +70,14 @@ namespace EvdeMex
         private void GetTotal()
         {
             decimal totalcc = 0;
-            decimal subtotal1 = 0;
+            decimal subtotaldist = 0;
             decimal subtotalretail = 0;
             decimal discount = 0;
             decimal transporations = 0;
 
             for (int i = 0; i < App.orderdetail.Count; i++)
             {
-                subtotal1 = subtotal1 + App.orderdetail[i].dist_price_subtotal;
+                subtotaldist = subtotaldist + App.orderdetail[i].dist_price_subtotal;
 
                 totalcc = totalcc + App.orderdetail[i].cc_subtotal;
                 subtotalretail = subtotalretail + App.orderdetail[i].sale_price_subtotal;
@@ -87,7 +87,7 @@ namespace EvdeMex
             // distributor-price total. For example, dist 1000, retail 1500 and discount 0.1 give a
             // discount of 150 and a subtotal of 850.
             discount = subtotalretail * Convert.ToDecimal(App.fbo.discount);
-            subtotal = subtotal1 - discount;
+            subtotal = subtotaldist - discount;
 
             // A delivery fee of 50 applies whenever the discounted subtotal is below 3000; an
             // empty cart (subtotal 0) is charged it too.
@@ -95,7 +95,7 @@ namespace EvdeMex
             decimal grand_total = subtotal + transporations;
 
             lbl_total_cc.Text = "箱積分:" + string.Format("{0:0.000}",totalcc);
-            lbl_total_dist.Text = "小計:$" + string.Format("{0:N}",subtotal1);
+            lbl_total_dist.Text = "小計:$" + string.Format("{0:N}",subtotaldist);
             lbl_total_discount.Text = "折扣: $" + string.Format("{0:N}",discount);
             lbl_total_discount.Text = "折扣後: $" + string.Format("{0:N}", subtotal);
             lbl_transporations.Text = "運費: $" + string.Format("{0:N}", transporations);
