@@ -17,8 +17,8 @@ namespace EvdeMex
         void updateTimer()
         {
 
-            // The lambda captures this, so it persists between ticks; the label shows 0 through
-            // 59, then holds 59.
+            // The lambda captures SecondsElapsed, so it persists between ticks; the label shows 0
+            // through 59, then holds 59.
             int SecondsElapsed = 0;
             int MaxSeconds = 60;
 
